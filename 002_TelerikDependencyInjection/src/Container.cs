@@ -1042,6 +1042,15 @@ namespace Telerik.DependencyInjection
             {
                 constructedService = this.InternalRegister(serviceType, factory);
 
+                // Non-generic registrations in this catalog are swapped for the delegate-based
+                // one, so they are built only once. Open generic ones stay, because each closed
+                // type needs its own, and parent entries are left untouched. The replaced one is
+                // taken out before its name is copied, since the catalog refuses a name twice.
+                if (!useParent && !reflectionBasedItem.ServiceType.IsGenericType)
+                {
+                    this.Catalog.Remove(reflectionBasedItem);
+                }
+
                 if (reflectionBasedItem.Scope != null)
                 {
                     // A fresh scope of the same type is created instead of sharing the
@@ -1051,6 +1060,7 @@ namespace Telerik.DependencyInjection
                 }
 
                 constructedService.CreateCallback = reflectionBasedItem.CreateCallback;
+                constructedService.ActivateCallback = reflectionBasedItem.ActivateCallback;
 
                 // IsDefault takes priority; a name is copied only for a registration that is not
                 // the default.
@@ -1061,14 +1071,6 @@ namespace Telerik.DependencyInjection
                 else if (!reflectionBasedItem.Name.IsEmpty())
                 {
                     constructedService.Name = reflectionBasedItem.Name;
-                }
-
-                // Non-generic registrations in this catalog are swapped for the delegate-based
-                // one, so they are built only once. Open generic ones stay, because each closed
-                // type needs its own, and parent entries are left untouched.
-                if (!useParent && !reflectionBasedItem.ServiceType.IsGenericType)
-                {
-                    this.Catalog.Remove(reflectionBasedItem);
                 }
             }
 

@@ -176,7 +176,7 @@ namespace Telerik.DependencyInjection.Infrastructure
                 var resolvedType = BuildResolve(propertyType, name);
                 body = Expression.Call(
                     Expression.Convert(instanceExpression, property.DeclaringType),
-                    property.GetSetMethod(),
+                    property.GetSetMethod(true),
                     resolvedType);
             }
 
@@ -190,7 +190,7 @@ namespace Telerik.DependencyInjection.Infrastructure
                     var converted = BuildConvertedResolveAll(propertyType, elementType);
                     body = Expression.Call(
                         Expression.Convert(instanceExpression, property.DeclaringType),
-                        property.GetSetMethod(),
+                        property.GetSetMethod(true),
                         converted);
                 }
                 else if (propertyType.CanCreate())
@@ -199,7 +199,7 @@ namespace Telerik.DependencyInjection.Infrastructure
                     var resolvedType = BuildResolve(propertyType, name);
                     body = Expression.Call(
                         Expression.Convert(instanceExpression, property.DeclaringType),
-                        property.GetSetMethod(),
+                        property.GetSetMethod(true),
                         resolvedType);
                 }
             }
