@@ -21,7 +21,7 @@ namespace Telerik.JustTrace.ProfilerHost
         /// <summary>
         /// Gets the calls received, in order.
         /// </summary>
-        public IList<string> Calls
+        public List<string> Calls
         {
             get { return this.calls; }
         }
@@ -75,50 +75,15 @@ namespace Telerik.JustTrace.ProfilerHost
             var kind = args[0].ToLowerInvariant();
             var level = int.Parse(args[1]);
             var endPoint = args[2];
-            var processId = Process.GetCurrentProcess().Id;
             var profiler = new ProfilerHost();
             var server = Interaction.CreateObject("JustTrace.CommandServer");
 
-            string prefix;
-            Func<int> relay;
-            var commands = new List<KeyValuePair<string, Func<int>>>();
-
-            switch (kind)
-            {
-                case "tracing":
-                    var tracing = (IPerformaceCommandServer)server;
-                    prefix = "TracingCommandServer";
-                    relay = () => tracing.ConfigWCFTracingProfilerRelay(profiler, processId, level, ref endPoint);
-                    commands.Add(Command("EnableTrace", tracing.EnableTrace));
-                    commands.Add(Command("GetTracingProfilerSnapshot", tracing.GetTracingProfilerSnapshot));
-                    commands.Add(Command("DisableTrace", tracing.DisableTrace));
-                    break;
-                case "sampling":
-                    var sampling = (ISamplingCommandServer)server;
-                    prefix = "SamplingCommandServer";
-                    relay = () => sampling.ConfigWCFSamplingProfilerRelay(profiler, processId, level, ref endPoint);
-                    commands.Add(Command("EnableSampling", sampling.EnableSampling));
-                    commands.Add(Command("SendProfiledInformation", sampling.SendProfiledInformation));
-                    commands.Add(Command("GetSamplingProfilerSnapshot", sampling.GetSamplingProfilerSnapshot));
-                    commands.Add(Command("DisableSampling", sampling.DisableSampling));
-                    break;
-                case "memory":
-                    var memory = (IMemoryCommandServer)server;
-                    prefix = "MemoryCommandServer";
-                    relay = () => memory.ConfigWCFMemoryProfilerRelay(profiler, processId, level, ref endPoint);
-                    commands.Add(Command("GetMemoryProfilerSnapshot", memory.GetMemoryProfilerSnapshot));
-                    break;
-                default:
-                    Console.Error.WriteLine("unknown profiler kind: " + kind);
-                    return 2;
-            }
-
             // At level 1 the endpoint is known beforehand, so a client waits for its ready event.
             var readyEvent = level == 1
-                ? new EventWaitHandle(false, EventResetMode.ManualReset, @"Global\" + prefix + endPoint)
+                ? new EventWaitHandle(false, EventResetMode.ManualReset, @"Global\" + ReadyEventPrefix(kind) + endPoint)
                 : null;
 
-            var result = relay();
+            var result = profiler.Relay(server, kind, level, ref endPoint);
             Console.WriteLine("relay: {0} endpoint: {1}", result, endPoint);
 
             if (readyEvent != null)
@@ -126,15 +91,86 @@ namespace Telerik.JustTrace.ProfilerHost
                 Console.WriteLine("ready event set: {0}", readyEvent.WaitOne(0));
             }
 
-            foreach (var command in commands)
+            foreach (var command in Commands(server, kind))
             {
-                var before = profiler.Calls.Count;
+                var before = profiler.calls.Count;
                 var answer = command.Value();
-                var caused = string.Join(", ", ((List<string>)profiler.Calls).GetRange(before, profiler.Calls.Count - before));
+                var caused = string.Join(", ", profiler.calls.GetRange(before, profiler.calls.Count - before));
                 Console.WriteLine("{0}: {1} profiler calls: {2}", command.Key, answer, caused);
             }
 
             return result;
+        }
+
+        /// <summary>
+        /// Gets the prefix of the ready event's name that the server uses for a profiler kind.
+        /// </summary>
+        public static string ReadyEventPrefix(string kind)
+        {
+            switch (kind)
+            {
+                case "tracing":
+                    return "TracingCommandServer";
+                case "sampling":
+                    return "SamplingCommandServer";
+                case "memory":
+                    return "MemoryCommandServer";
+                default:
+                    throw new ArgumentException("unknown profiler kind: " + kind, "kind");
+            }
+        }
+
+        /// <summary>
+        /// Gets each command of a profiler kind's interface, sent through <paramref name="server"/>.
+        /// </summary>
+        public static IList<KeyValuePair<string, Func<int>>> Commands(object server, string kind)
+        {
+            var commands = new List<KeyValuePair<string, Func<int>>>();
+
+            switch (kind)
+            {
+                case "tracing":
+                    var tracing = (IPerformaceCommandServer)server;
+                    commands.Add(Command("EnableTrace", tracing.EnableTrace));
+                    commands.Add(Command("GetTracingProfilerSnapshot", tracing.GetTracingProfilerSnapshot));
+                    commands.Add(Command("DisableTrace", tracing.DisableTrace));
+                    break;
+                case "sampling":
+                    var sampling = (ISamplingCommandServer)server;
+                    commands.Add(Command("EnableSampling", sampling.EnableSampling));
+                    commands.Add(Command("SendProfiledInformation", sampling.SendProfiledInformation));
+                    commands.Add(Command("GetSamplingProfilerSnapshot", sampling.GetSamplingProfilerSnapshot));
+                    commands.Add(Command("DisableSampling", sampling.DisableSampling));
+                    break;
+                case "memory":
+                    commands.Add(Command("GetMemoryProfilerSnapshot", ((IMemoryCommandServer)server).GetMemoryProfilerSnapshot));
+                    break;
+                default:
+                    throw new ArgumentException("unknown profiler kind: " + kind, "kind");
+            }
+
+            return commands;
+        }
+
+        /// <summary>
+        /// Hands this profiler to <paramref name="server"/> through the kind's ConfigWCF...ProfilerRelay,
+        /// with this process as the profilee.
+        /// </summary>
+        public int Relay(object server, string kind, int level, ref string endPoint)
+        {
+            var processId = Process.GetCurrentProcess().Id;
+
+            switch (kind)
+            {
+                case "tracing":
+                    return ((IPerformaceCommandServer)server).ConfigWCFTracingProfilerRelay(this, processId, level, ref endPoint);
+                case "sampling":
+                    return ((ISamplingCommandServer)server).ConfigWCFSamplingProfilerRelay(this, processId, level, ref endPoint);
+                case "memory":
+                    return ((IMemoryCommandServer)server).ConfigWCFMemoryProfilerRelay(this, processId, level, ref endPoint);
+                default:
+                    throw new ArgumentException("unknown profiler kind: " + kind, "kind");
+            }
         }
 
         private static KeyValuePair<string, Func<int>> Command(string name, Func<int> command)

@@ -145,7 +145,7 @@ namespace Telerik.DependencyInjection.Infrastructure
                 // A second registration with the same name under the same service type is rejected
                 // rather than replaced.
                 if (item.NamedItems.ContainsKey(service.Name))
-                    throw new InvalidOperationException(Messages.DuplicateServiceName.FormatWith(service.ServiceType, service.Name));
+                    throw new InvalidOperationException(Messages.DuplicateServiceName.FormatWith(service.Name));
 
                 item.NamedItems.Add(service.Name, service);
             }
