@@ -236,7 +236,7 @@ namespace Telerik.Tests.DependencyInjection
         }
 
         [Fact]
-        public void NamedAndDefaultRegistrationsAreTellApart()
+        public void NamedAndDefaultRegistrationsAreToldApart()
         {
             using (var container = new Container())
             {
@@ -309,7 +309,7 @@ namespace Telerik.Tests.DependencyInjection
 
                 Assert.True(container.CanResolve<Foo>());
                 Assert.False(container.CanResolve<IFoo>());
-                Assert.False(container.IsRegistered<Foo>() && container.IsRegistered<IFoo>());
+                Assert.False(container.IsRegistered<IFoo>());
                 Assert.True(container.IsRegistered<IRepo<string>>());
                 Assert.Null(container.TryResolve<IFoo>());
                 Assert.False(container.TryResolve<IFoo>("missing", out IFoo named));
