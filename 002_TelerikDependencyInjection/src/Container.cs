@@ -1013,7 +1013,7 @@ namespace Telerik.DependencyInjection
             ReflectionBasedServiceRegistration reflectionBasedItem)
         {
             Type implementationType;
-            if (reflectionBasedItem.ServiceType.IsGenericType && reflectionBasedItem.ImplementationType.IsGenericType)
+            if (reflectionBasedItem.ServiceType.IsGenericTypeDefinition && reflectionBasedItem.ImplementationType.IsGenericTypeDefinition)
             {
                 // For an open generic registration, the implementation is closed with the
                 // requested type's arguments. For example, a registration from IRepo<> to Repo<>
@@ -1046,7 +1046,7 @@ namespace Telerik.DependencyInjection
                 // one, so they are built only once. Open generic ones stay, because each closed
                 // type needs its own, and parent entries are left untouched. The replaced one is
                 // taken out before its name is copied, since the catalog refuses a name twice.
-                if (!useParent && !reflectionBasedItem.ServiceType.IsGenericType)
+                if (!useParent && !reflectionBasedItem.ServiceType.IsGenericTypeDefinition)
                 {
                     this.Catalog.Remove(reflectionBasedItem);
                 }

@@ -300,9 +300,12 @@ namespace Telerik.Tests.DependencyInjection
             using (var container = new Container())
             {
                 container.Register(typeof(IRepo<>), typeof(Repo<>));
+                container.Register<IList<string>, List<string>>();
 
                 Assert.IsType<Foo>(container.Resolve<Foo>());
                 Assert.IsType<Repo<int>>(container.Resolve<IRepo<int>>());
+                Assert.IsType<List<string>>(container.Resolve<IList<string>>());
+                Assert.Single(container.ResolveAll<IList<string>>());
 
                 var error = Assert.Throws<ResolveException>(() => container.Resolve<IFoo>());
                 Assert.Contains(typeof(IFoo).FullName, error.Message);
