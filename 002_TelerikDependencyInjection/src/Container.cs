@@ -401,10 +401,10 @@ namespace Telerik.DependencyInjection
             var records = new List<ServiceRegistration>();
             this.Catalog.FindAll(serviceType).Each(records.Add);
 
-            // The Select is deferred, so each service is created only when the result is
-            // enumerated and again on every enumeration; only this container's catalog is
-            // searched, never the parent.
-            return records.Select(item => this.InternalResolve(item));
+            // Each service is resolved once, here, so enumerating the result again neither
+            // creates nor registers anything; only this container's catalog is searched, never
+            // the parent.
+            return records.Select(item => this.InternalResolve(item)).ToList();
         }
 
         /// <summary>
@@ -717,8 +717,8 @@ namespace Telerik.DependencyInjection
         /// </returns>
         protected virtual object InternalResolve(Type serviceType, string name)
         {
-            // Lookup order is own catalog, then only the direct parent's catalog, then creating an
-            // unregistered concrete type. Grandparents are not searched here.
+            // Lookup order is own catalog, then the direct parent's catalog, then the parent's own
+            // lookup for a registration further up, then creating an unregistered concrete type.
             var service = this.Catalog.Find(serviceType, name);
             var useParent = false;
 
@@ -729,6 +729,11 @@ namespace Telerik.DependencyInjection
                 // is later built with the parent as resolver and its dependencies come from the
                 // parent.
                 useParent = service != null;
+            }
+
+            if (service == null && this.Parent != null && this.Parent.InternalIsRegistered(serviceType, name))
+            {
+                return this.Parent.InternalResolve(serviceType, name);
             }
 
             if (service == null)
@@ -805,8 +810,7 @@ namespace Telerik.DependencyInjection
 
             if (!canResolve && this.Parent != null)
             {
-                // This recurses up the whole parent chain, while InternalResolve only looks one
-                // level up, so CanResolve can return true for something Resolve cannot find.
+                // This recurses up the whole parent chain, as InternalResolve does.
                 canResolve = this.Parent.InternalCanResolve(serviceType, name);
             }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Web;
 using Telerik.DependencyInjection.Abstraction;
@@ -15,8 +16,8 @@ namespace Telerik.DependencyInjection
 
         public Hybrid()
         {
-            // The inner scope is chosen once at construction, so an instance made outside a
-            // request stays per-thread.
+            // The default inner scope picks its storage on every call, so an instance made
+            // outside a request still keeps one instance per request inside requests.
             internalScope = CreateInternalScopeFactory();
         }
 
@@ -71,9 +72,20 @@ namespace Telerik.DependencyInjection
 
         private static Func<IScope> createInternalScope = () =>
         {
-            var result = (HttpContext.Current == null) ? (IScope)new PerThread() : new PerWebRequest();
+            var result = new PerThreadOrWebRequest();
 
             return result;
         };
+
+        /// <summary>
+        /// Uses the current request's storage inside an HTTP request and the thread's otherwise.
+        /// </summary>
+        private class PerThreadOrWebRequest : PerThread
+        {
+            protected override IDictionary<string, object> BackingStore
+            {
+                get { return (HttpContext.Current == null) ? base.BackingStore : PerWebRequest.StaticBackingStore; }
+            }
+        }
     }
 }

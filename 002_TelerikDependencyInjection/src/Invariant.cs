@@ -63,7 +63,7 @@ namespace Telerik.DependencyInjection
 
             if (!implementationType.IsAccessible())
             {
-                throw new ArgumentException(Messages.TheTypeIsNotAccessible, parameterName);
+                throw new ArgumentException(Messages.TheTypeIsNotAccessible.FormatWith(implementationType.FullName), parameterName);
             }
 
             if (!implementationType.CanCreate())
@@ -78,9 +78,9 @@ namespace Telerik.DependencyInjection
             IsNotNull(serviceType, serviceTypeParameterName);
             IsNotInvalidImplementation(implementationType, implementationTypeParameterName);
 
-            // The assignability check is skipped when either type is generic, since open generic
-            // definitions are not assignable to each other.
-            if (!(serviceType.IsGenericType || implementationType.IsGenericType) && !serviceType.IsAssignableFrom(implementationType))
+            // The assignability check is skipped when either type is an open generic definition,
+            // since those are not assignable to each other.
+            if (!(serviceType.IsGenericTypeDefinition || implementationType.IsGenericTypeDefinition) && !serviceType.IsAssignableFrom(implementationType))
             {
                 throw new ArgumentException(Messages.TheRequestingTypeCannotBeAssignedToVariablesOfRegisteringType.FormatWith(implementationType.FullName, serviceType.FullName), serviceTypeParameterName);
             }

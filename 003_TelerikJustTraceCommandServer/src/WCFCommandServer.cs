@@ -172,14 +172,17 @@ namespace Telerik.JustTrace.CommandServer
             {
             }
 
-            // Interface - all though WCFCommandServer, because for Interface this is guid
-            try
+            // Interface - one key for each interface that registration wrote
+            foreach (var ti in t.GetInterfaces())
             {
-                Registry.ClassesRoot.DeleteSubKeyTree(
-                    string.Format(@"Interface\{0}", GetTypeGuid(typeof(IPerformaceCommandServer))));
-            }
-            catch (ArgumentException)
-            {
+                try
+                {
+                    Registry.ClassesRoot.DeleteSubKeyTree(
+                        string.Format(@"Interface\{0}", GetTypeGuid(ti)));
+                }
+                catch (ArgumentException)
+                {
+                }
             }
 
             // AppID 

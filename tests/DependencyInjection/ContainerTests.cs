@@ -284,6 +284,9 @@ namespace Telerik.Tests.DependencyInjection
                 container.Register<IFoo, OtherFoo>();
                 container.Register<IFoo, ThirdFoo>().Named("third");
 
+                var all = container.ResolveAll<IFoo>();
+                Assert.Equal(3, all.Count());
+                Assert.Equal(3, all.Count());
                 Assert.Equal(3, container.ResolveAll<IFoo>().Count());
 
                 var consumer = container.Resolve<CollectionConsumer>();
@@ -381,20 +384,26 @@ namespace Telerik.Tests.DependencyInjection
         }
 
         [Fact]
-        public void PerWebRequestKeepsOneInstanceWithinARequest()
+        public void WebRequestScopesKeepOneInstanceWithinARequest()
         {
             try
             {
                 using (var container = new Container())
                 {
                     container.Register<Foo>().Scope<PerWebRequest>();
+                    container.Register<IFoo, Foo>().Scope<Hybrid>();
+                    var outside = container.Resolve<IFoo>();
 
                     HttpContext.Current = NewRequest();
                     var first = container.Resolve<Foo>();
+                    var hybrid = container.Resolve<IFoo>();
                     Assert.Same(first, container.Resolve<Foo>());
+                    Assert.Same(hybrid, container.Resolve<IFoo>());
+                    Assert.NotSame(outside, hybrid);
 
                     HttpContext.Current = NewRequest();
                     Assert.NotSame(first, container.Resolve<Foo>());
+                    Assert.NotSame(hybrid, container.Resolve<IFoo>());
                 }
             }
             finally
@@ -425,6 +434,7 @@ namespace Telerik.Tests.DependencyInjection
             var child = parent.CreateChild();
             child.Register(tracked).ContainerOwned();
 
+            Assert.IsType<Foo>(child.CreateChild().Resolve<IFoo>());
             Assert.IsType<Foo>(child.Resolve<IFoo>());
             Assert.False(parent.IsRegistered<Tracked>());
 

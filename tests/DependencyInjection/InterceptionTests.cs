@@ -60,6 +60,7 @@ namespace Telerik.Tests.DependencyInjection
             {
                 container.Register<IFoo, Foo>();
                 container.Register(log);
+                container.Register<Priced>().ConstructorArguments(new { price = 5, label = "five" });
                 container.Intercept(r => new Interceptor
                 {
                     Matchers = { new DelegateBasedMatcher { Predicate = method => method.Name == "Work" } },
@@ -75,6 +76,7 @@ namespace Telerik.Tests.DependencyInjection
                 worker.Rest();
 
                 Assert.Equal(new[] { "PreWork", "Work", "PostWork", "Rest" }, log);
+                Assert.Equal(5, container.Resolve<Priced>().Price);
             }
         }
     }

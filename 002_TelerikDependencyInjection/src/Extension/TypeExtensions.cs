@@ -157,9 +157,9 @@ namespace Telerik.DependencyInjection.Extension
         [DebuggerStepThrough]
         public static bool IsAnonymous(this Type instance)
         {
-            // The attribute is looked up without inheritance. It is set on anonymous types and
-            // also on closure and iterator classes, so all of those count.
-            return instance.IsDefined(typeof(CompilerGeneratedAttribute), false) || instance.Namespace.IsEmpty();
+            // The attribute is looked up without inheritance. Anonymous types carry it and have no
+            // namespace; both must hold, so an ordinary class outside any namespace does not count.
+            return instance.IsDefined(typeof(CompilerGeneratedAttribute), false) && instance.Namespace.IsEmpty();
         }
 
         /// <summary>

@@ -37,7 +37,7 @@ namespace Telerik.DependencyInjection.Infrastructure
             get { return scopeType; }
             set
             {
-                if (scopeType == null)
+                if (value == null)
                     return;
 
                 // Any non-null value passed here is validated before being stored.

@@ -138,7 +138,7 @@ namespace Telerik.DependencyInjection.Infrastructure
                     constructor.DeclaringType,
                     container.Interceptors,
                     ctorParams.Select(e => Expression.Lambda<Func<IServiceResolver, object>>(
-                        e, 
+                        Expression.Convert(e, typeof(object)), 
                         containerExpression).Compile()));
             }
             else
