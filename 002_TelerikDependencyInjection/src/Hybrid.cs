@@ -70,12 +70,7 @@ namespace Telerik.DependencyInjection
             internalScope.Dispose();
         }
 
-        private static Func<IScope> createInternalScope = () =>
-        {
-            var result = new PerThreadOrWebRequest();
-
-            return result;
-        };
+        private static Func<IScope> createInternalScope = () => new PerThreadOrWebRequest();
 
         /// <summary>
         /// Uses the current request's storage inside an HTTP request and the thread's otherwise.

@@ -61,23 +61,20 @@ namespace Telerik.DependencyInjection.Abstraction
 
                 if (containsProperty || containsMethod)
                 {
-                    // Captured copy so the lambdas below close over a local that does not change.
-                    var tempInstance = instance;
-
                     // Properties are injected before marked methods run, so those methods can rely
                     // on injected dependencies.
                     if (containsProperty)
                     {
                         // The invoker managers are resolved by registration name from the same
                         // container.
-                        var invokers = container.Resolve<IMemberInvokerManager>(@"propertyInvokerManager").GetInvokers(instanceType, container);
-                        invokers.Each(invoker => invoker(container, tempInstance));
+                        var invokers = container.Resolve<IMemberInvokerManager>(Container.PropertyInvokerManagerName).GetInvokers(instanceType, container);
+                        invokers.Each(invoker => invoker(container, instance));
                     }
 
                     if (containsMethod)
                     {
-                        var invokers = container.Resolve<IMemberInvokerManager>(@"methodInvokerManager").GetInvokers(instanceType, container);
-                        invokers.Each(invoker => invoker(container, tempInstance));
+                        var invokers = container.Resolve<IMemberInvokerManager>(Container.MethodInvokerManagerName).GetInvokers(instanceType, container);
+                        invokers.Each(invoker => invoker(container, instance));
                     }
                 }
             }

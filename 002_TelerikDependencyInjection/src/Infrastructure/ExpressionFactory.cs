@@ -321,7 +321,7 @@ namespace Telerik.DependencyInjection.Infrastructure
         private static Expression BuildConvertedResolveAll(Type type, Type elementType)
         {
             var resolveAllExpression = BuildResolveAll(elementType);
-            var converted = resolveAllExpression as Expression;
+            var converted = resolveAllExpression;
 
             // The ResolveAll result is changed to match the declared shape: arrays get ToArray and
             // list or collection types get ToList; any other type takes the sequence as it is.

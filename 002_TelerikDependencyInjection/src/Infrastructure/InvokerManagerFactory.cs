@@ -38,12 +38,12 @@ namespace Telerik.DependencyInjection.Infrastructure
         {
             // Restricted member access is decided once from the current permissions and fixed for
             // all managers made by this factory.
-            var r2lAccessAllowed = ReflectionPermissionChecker.CanAccessRestrictedMember;
+            var restrictedMemberAccessAllowed = ReflectionPermissionChecker.CanAccessRestrictedMember;
             // The meaning of true is set by InvokerFactory; every manager made here shares this
             // factory.
             var invokerFactory = new InvokerFactory(true);
 
-            return new InvokerManagerFactory(r2lAccessAllowed, invokerFactory);
+            return new InvokerManagerFactory(restrictedMemberAccessAllowed, invokerFactory);
         }
     }
 }

@@ -18,7 +18,7 @@ namespace Telerik.DependencyInjection.Infrastructure
             Invariant.IsNotNull(constructor, "constructor");
             Invariant.IsNotNull(container, "container");
 
-            var invoker = (Func<IServiceResolver, object>)null;
+            Func<IServiceResolver, object> invoker = null;
             var parameters = constructor.GetParameters();
 
             if (parameters.IsEmpty())
@@ -58,7 +58,7 @@ namespace Telerik.DependencyInjection.Infrastructure
             var parameterType = parameter.ParameterType;
             var parameterName = parameter.Name;
 
-            var invoker = (Func<IServiceResolver, object>)null;
+            Func<IServiceResolver, object> invoker = null;
 
             if (!arguments.IsNullOrEmpty() && arguments.ContainsKey(parameterName))
             {

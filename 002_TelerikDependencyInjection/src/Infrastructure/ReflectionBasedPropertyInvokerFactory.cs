@@ -16,7 +16,7 @@ namespace Telerik.DependencyInjection.Infrastructure
             Invariant.IsNotNull(member, "member");
             Invariant.IsNotNull(container, "container");
 
-            var invoker = ((Action<IServiceResolver, object>)null);
+            Action<IServiceResolver, object> invoker = null;
             var propertyType = member.PropertyType;
             // A service name on the property selects the named registration rather than the
             // default one.

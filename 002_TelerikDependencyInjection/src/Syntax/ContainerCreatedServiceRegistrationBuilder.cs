@@ -20,8 +20,7 @@ namespace Telerik.DependencyInjection.Syntax
         {
             Invariant.IsNotNull(newScope, "newScope");
 
-            var item = ServiceRegistration;
-            item.Scope = newScope;
+            this.ServiceRegistration.Scope = newScope;
 
             // The cast succeeds because of the self-referencing constraint on
             // TServiceRegistrationBuilder.

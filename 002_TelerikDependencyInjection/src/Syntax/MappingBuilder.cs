@@ -106,11 +106,7 @@ namespace Telerik.DependencyInjection.Syntax
         public MappingBuilder Scope<TScope>()
             where TScope : IScope, new()
         {
-            // For a reference type default is null, so a new instance is made; for a value type
-            // default itself is used.
-            var newScope = default(TScope) ?? new TScope();
-
-            return this.Scope(newScope);
+            return this.Scope(new TScope());
         }
 
         /// <summary>

@@ -4,13 +4,13 @@ namespace Telerik.DependencyInjection.Syntax
     using Telerik.DependencyInjection.Abstraction;
 
     /// <summary>
-    /// Fluent base; TTServiceRegistrationBuilder is the concrete builder so chained calls return
+    /// Fluent base; TServiceRegistrationBuilder is the concrete builder so chained calls return
     /// the derived type.
     /// </summary>
-    public abstract class ServiceRegistrationBuilder<TServiceRegistration, TTServiceRegistrationBuilder>
+    public abstract class ServiceRegistrationBuilder<TServiceRegistration, TServiceRegistrationBuilder>
         : IFluentSyntax
         where TServiceRegistration : ServiceRegistration
-        where TTServiceRegistrationBuilder : ServiceRegistrationBuilder<TServiceRegistration, TTServiceRegistrationBuilder>
+        where TServiceRegistrationBuilder : ServiceRegistrationBuilder<TServiceRegistration, TServiceRegistrationBuilder>
     {
         protected ServiceRegistrationBuilder(TServiceRegistration serviceRegistration)
         {
@@ -25,34 +25,32 @@ namespace Telerik.DependencyInjection.Syntax
         /// Lets a builder stand where a registration is expected, returning the same object being
         /// configured.
         /// </summary>
-        public static implicit operator TServiceRegistration(ServiceRegistrationBuilder<TServiceRegistration, TTServiceRegistrationBuilder> builder)
+        public static implicit operator TServiceRegistration(ServiceRegistrationBuilder<TServiceRegistration, TServiceRegistrationBuilder> builder)
         {
             Invariant.IsNotNull(builder, "builder");
 
             return builder.ToItem();
         }
 
-        public TTServiceRegistrationBuilder AsDefault()
+        public TServiceRegistrationBuilder AsDefault()
         {
             return this.AsDefault(true);
         }
 
-        public virtual TTServiceRegistrationBuilder AsDefault(bool value)
+        public virtual TServiceRegistrationBuilder AsDefault(bool value)
         {
-            var item = this.ServiceRegistration;
-            item.IsDefault = value;
+            this.ServiceRegistration.IsDefault = value;
 
             // The cast only yields non-null when the generic argument is the actual runtime type
             // of this builder.
-            return this as TTServiceRegistrationBuilder;
+            return this as TServiceRegistrationBuilder;
         }
 
-        public virtual TTServiceRegistrationBuilder Named(string name)
+        public virtual TServiceRegistrationBuilder Named(string name)
         {
-            var item = this.ServiceRegistration;
-            item.Name = name;
+            this.ServiceRegistration.Name = name;
 
-            return this as TTServiceRegistrationBuilder;
+            return this as TServiceRegistrationBuilder;
         }
 
         internal TServiceRegistration ToItem()
