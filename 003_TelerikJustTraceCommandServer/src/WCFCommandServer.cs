@@ -96,9 +96,9 @@ namespace Telerik.JustTrace.CommandServer
                 {
                     var typeInterfaceGuid = new Guid(ti.GetCustomAttributes(typeof(GuidAttribute), false).Cast<GuidAttribute>().First().Value).ToString("B").ToUpper();
 
-                    var ISamplingCommandServerKey = Registry.ClassesRoot
+                    var proxyStubKey = Registry.ClassesRoot
                         .CreateSubKey(string.Format(@"Interface\{0}\ProxyStubClsid32", typeInterfaceGuid));
-                    ISamplingCommandServerKey.SetValue(null, @"{00020424-0000-0000-C000-000000000046}");
+                    proxyStubKey.SetValue(null, @"{00020424-0000-0000-C000-000000000046}");
                     Registry.ClassesRoot
                         .OpenSubKey(string.Format(@"Interface\{0}", typeInterfaceGuid), true)
                         .SetValue(null, ti.Name);
@@ -111,7 +111,7 @@ namespace Telerik.JustTrace.CommandServer
                 });
 
             Registry.ClassesRoot
-                .CreateSubKey(string.Format("AppID\\{0}", strGuid).ToString())
+                .CreateSubKey(string.Format("AppID\\{0}", strGuid))
                 .SetValue(null, strProgId);
 
             //  CLSID
@@ -293,14 +293,14 @@ namespace Telerik.JustTrace.CommandServer
         private int CloseCommandServerHelper()
         {
             var autoResetEvent = AppDomain.CurrentDomain.GetData(Program.AutoResetEventKey) as AutoResetEvent;
-            var flag = autoResetEvent != null;
+            var eventFound = autoResetEvent != null;
 
-            if (flag)
+            if (eventFound)
             {
                 autoResetEvent.Set();
             }
 
-            return flag ? 0 : 1;
+            return eventFound ? 0 : 1;
         }
 
         #region Implementation of IPerformaceCommandServer
@@ -443,7 +443,7 @@ namespace Telerik.JustTrace.CommandServer
                     Transport = {ProtectionLevel = ProtectionLevel.None},
                     Mode = NetNamedPipeSecurityMode.None
                 }
-            }; ;
+            };
         }
 
         /// <summary>
@@ -614,8 +614,7 @@ namespace Telerik.JustTrace.CommandServer
                 endPoint = this.GetAvailableEndPoint();
             }
 
-            var uriString = endPoint;
-            return uriString;
+            return endPoint;
         }
     }
 
